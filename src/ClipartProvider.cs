@@ -180,9 +180,8 @@ namespace SearchClipart
         {
             if (ContentDiscInfo != null)
             {
-                // Removes only the first space of ShortName and appends "Content": "Clip Art"
-                // gives "ClipArtContent". ShortName must contain a space, or Remove throws.
-                this.FeatureID = ContentDiscInfo.ShortName.Remove(ContentDiscInfo.ShortName.IndexOf(' '), 1) + "Content";
+                // Removes the spaces of ShortName and appends "Content": "Clip Art" gives "ClipArtContent".
+                this.FeatureID = ContentDiscInfo.ShortName.Replace(" ", "") + "Content";
                 m_InstalledContentLocator.Initialize(ContentDiscInfo);
                 // RootFolder holds the locator chosen at this moment, so it is rebuilt wherever
                 // availability may have changed.

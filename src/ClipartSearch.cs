@@ -70,6 +70,7 @@ namespace SearchClipart
         private void RecursiveDBSearch(string strKeywords, string searchPath, bool bRecursive, bool bMatchExact, double dTaskAmount)
         {
             List<ISearchResult> subResults = new List<ISearchResult>();
+            HashSet<string> foundURIs = new HashSet<string>();
 
             if (m_bIncludeFolders && searchPath != null)
             {
@@ -109,9 +110,8 @@ namespace SearchClipart
                     // check if this item is already in the list
                     ISearchResult item = new FileSystemResult(strPath);
                     // The same file can come back once for each keyword it matches, so duplicates
-                    // are dropped here. The check only looks at the current batch, not at results
-                    // already flushed.
-                    if (subResults.Exists(existingItem => existingItem.URI == item.URI))
+                    // are dropped here, whether still in this batch or already flushed.
+                    if (!foundURIs.Add(item.URI))
                     {
                         continue;   // it's already in the list
                     }
