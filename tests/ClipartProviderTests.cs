@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Resources;
 using Microsoft.Win32;
 using Providers;
-using SearchClipart;
 using Xunit;
 
 // DISC_MEDIA_ROOT and the registry are shared by the whole process.
@@ -95,7 +93,7 @@ namespace SearchClipart.Tests
         }
 
         [Fact]
-        public void InitializingTakesTheFirstDiscAndAnEmptyCollectionNone()
+        public void InitializingWithTheHostsDiscsAndWithNone()
         {
             ClipartProvider provider = NewProvider();
             Assert.Equal("ClipArtContent", provider.FeatureID);
@@ -169,6 +167,7 @@ namespace SearchClipart.Tests
             string installed = Path.Combine(m_Temp, "Installed");
             CopySample(installed);
             ClipartProvider provider = NewProvider();
+            Assert.True(provider.IsAvailable);
             Assert.True(provider.InitializeRootPath(installed));
             Assert.Equal(Path.Combine(installed, @"Extras\Content"), provider.RootFolder.Path);
         }
