@@ -41,10 +41,15 @@ namespace SearchClipart.Tests
             Directory.Delete(m_Temp, true);
         }
 
+        private static MediaCollection HostDiscs(string longName = "Windows Clipart", string shortName = "Clip Art")
+        {
+            return new MediaCollection { new Disc { LongName = longName, ShortName = shortName, Label = "CLIPART" } };
+        }
+
         private static ClipartProvider NewProvider(string longName = "Windows Clipart", string shortName = "Clip Art")
         {
             ClipartProvider provider = new ClipartProvider();
-            provider.InitializeMediaCollection(new MediaCollection { new Disc { LongName = longName, ShortName = shortName, Label = "CLIPART" } });
+            provider.InitializeMediaCollection(HostDiscs(longName, shortName));
             return provider;
         }
 
@@ -88,7 +93,7 @@ namespace SearchClipart.Tests
         {
             Type type = typeof(ClipartProvider).Assembly.GetTypes().Single(t => t.IsDefined(typeof(SearchProviderAttribute), false));
             object created = Activator.CreateInstance(type);
-            ((ICyrofenContentProvider)created).InitializeMediaCollection(new MediaCollection { new Disc { LongName = "Windows Clipart", ShortName = "Clip Art", Label = "CLIPART" } });
+            ((ICyrofenContentProvider)created).InitializeMediaCollection(HostDiscs());
             Assert.Equal("Windows Clipart", ((IProvider)created).Title);
         }
 
