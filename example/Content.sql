@@ -4,8 +4,8 @@ CREATE TABLE Files(id INTEGER, name TEXT, parentID INTEGER);
 CREATE TABLE Keywords(id INTEGER, keyword TEXT);
 CREATE TABLE KeywordsToFiles(keywordID INTEGER, fileID INTEGER);
 
--- Row 1 is the catalog root; its empty parentID ends the path lookups. People is not on disk.
-INSERT INTO Folders VALUES (1, 'Content', ''), (2, 'Animals', 1), (3, 'Wild', 2), (4, 'Food', 1), (5, 'People', 1);
+-- Row 1 is the catalog root; its parentID 0 ends the path lookups. People is not on disk.
+INSERT INTO Folders VALUES (1, 'Content', 0), (2, 'Animals', 1), (3, 'Wild', 2), (4, 'Food', 1), (5, 'People', 1);
 
 INSERT INTO Files VALUES
   (1, 'cat.png', 2), (2, 'kitten.png', 2), (3, 'cat.txt', 2), (4, 'dog.jpg', 2),

@@ -84,7 +84,7 @@ namespace SearchClipart
                     return;
             }
 
-            DbDataReader reader = m_ContentLocator.Database.BeginSearch(strKeywords, searchPath, bRecursive, bMatchExact);
+            using DbDataReader reader = m_ContentLocator.Database.BeginSearch(strKeywords, searchPath, bRecursive, bMatchExact);
 
             // A non-empty exclusion list switches on "accept any extension not in this list", in
             // addition to the explicit include list. Extensions are compared in upper case with

@@ -28,9 +28,11 @@ namespace SearchClipart
             get { return m_ContentRoot; }
             set 
             { 
-                // Assigning a root drops the cached connection, so the next IsAvailable opens the
-                // catalog under the new root. The old connection is not closed here.
+                // Assigning a root closes and drops the cached connection, so the next IsAvailable
+                // opens the catalog under the new root.
                 m_ContentRoot = value;
+                if (m_DataBase != null)
+                    m_DataBase.Dispose();
                 m_DataBase = null;
             }
         }
@@ -89,11 +91,11 @@ namespace SearchClipart
         {
             try
             {
-                DbCommand command = m_DataBase.CreateCommand();
+                using DbCommand command = m_DataBase.CreateCommand();
                 command.CommandText = "SELECT Folders.name, Folders.parentID FROM Folders WHERE (Folders.parentID = '1')";  // 1 is always the top level /default folder
                 command.CommandType = CommandType.Text; 
 
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 while (reader.Read())
                 {
                     string strCurrentName = reader.GetString(0);
@@ -145,7 +147,9 @@ namespace SearchClipart
 
             try
             {
-                DbCommand command = m_DataBase.CreateCommand();
+                // System.Data.SQLite leaves a command that is disposed under an open reader to that
+                // reader, which the caller disposes.
+                using DbCommand command = m_DataBase.CreateCommand();
 
                 if (strKeywords.Contains("*.") || strKeywords.Contains(".*"))
                 {
@@ -248,11 +252,11 @@ namespace SearchClipart
                 {
                     // Add the parent folder name, and then ask the database
                     // again for the folders parent (and so on, back to the root)
-                    DbCommand command = db.CreateCommand();
+                    using DbCommand command = db.CreateCommand();
                     command.CommandText = "SELECT Folders.name, Folders.parentID FROM Folders WHERE (Folders.id = '" + parentID + "')";
                     command.CommandType = CommandType.Text;
 
-                    DbDataReader reader = command.ExecuteReader();
+                    using DbDataReader reader = command.ExecuteReader();
                     while (reader.Read())
                     {
                         string strParentName = reader.GetString(0);
@@ -278,15 +282,15 @@ namespace SearchClipart
 
         /// <summary>
         /// Resolves a catalog path such as Content\Animals to a folder ID. Each ancestor's ID is
-        /// found first, and the top segment is looked up with an empty parent value. Returns null
-        /// if any segment is missing.
+        /// found first, and the top segment is looked up with parent 0, the catalog root's parent.
+        /// Returns null if any segment is missing.
         /// </summary>
         private static int? GetFolderID(string path, DbConnection db)
         {
-            // An empty path, or a lone separator, ends the recursion. Path.GetDirectoryName of a
-            // single segment returns an empty string.
+            // An empty path, or a lone separator, ends the recursion with the root's parent, 0.
+            // Path.GetDirectoryName of a single segment returns an empty string.
             if (path == "" || path == Path.DirectorySeparatorChar.ToString())
-                return null;
+                return 0;
 
             string parent = Path.GetDirectoryName(path.TrimEnd(new char[] { Path.DirectorySeparatorChar }));
             int? parentID = GetFolderID(parent, db);           // wonky recursion
@@ -297,15 +301,15 @@ namespace SearchClipart
 
             try
             {
-                DbCommand command = db.CreateCommand();
+                using DbCommand command = db.CreateCommand();
                 command.CommandText = "SELECT Folders.id FROM Folders WHERE (Folders.name = @name) AND (Folders.parentID = @parentID)";
                 AddParameter(command, "@name", dirName);
-                // A null parentID becomes an empty string here, which is how the top-level lookup
-                // is expressed.
+                // A missing ancestor gives a null parentID, which becomes an empty string here and
+                // matches no folder.
                 AddParameter(command, "@parentID", parentID.ToString());
                 command.CommandType = CommandType.Text;
 
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 while (reader.Read())
                 {
                     // there should be going to be only one result ...
