@@ -110,7 +110,7 @@ namespace SearchClipart
 
         public Uri Logo
         {
-            get { return new Uri(@"pack://application:,,,/SearchClipart;component/x5-x4.png", UriKind.Absolute); }
+            get { return new Uri(@"pack://application:,,,/SearchClipart;component/logo.png", UriKind.Absolute); }
         }
 
         /// <summary>
