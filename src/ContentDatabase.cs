@@ -246,7 +246,7 @@ namespace SearchClipart
         {
             try
             {
-                string strCurrentCLE = fileName;
+                string strRelativePath = fileName;
                 // If a folder ID has no row, parentID never changes and this loop does not end.
                 while (parentID != 0)
                 {
@@ -267,12 +267,12 @@ namespace SearchClipart
                         // root has an ID of zero .. stop recursing there.
                         if (parentID != 0)
                         {
-                            strCurrentCLE = strParentName + Path.DirectorySeparatorChar + strCurrentCLE;
+                            strRelativePath = strParentName + Path.DirectorySeparatorChar + strRelativePath;
                         }
                     }
                 }
 
-                return ContentRoot + Path.DirectorySeparatorChar + strCurrentCLE;
+                return ContentRoot + Path.DirectorySeparatorChar + strRelativePath;
             }
             catch (Exception ex)
             {
@@ -312,9 +312,8 @@ namespace SearchClipart
                 using DbDataReader reader = command.ExecuteReader();
                 while (reader.Read())
                 {
-                    // there should be going to be only one result ...
-                    int id = reader.GetInt32(0);
-                    return id;
+                    // there should be only one result ...
+                    return reader.GetInt32(0);
                 }
             }
             catch (Exception ex)
